@@ -11,6 +11,11 @@ namespace Sellerix.Authorization.Web.Logic.Core.Services;
 
 public class EmailService
 {
+    // Set once by the application at start; by default mail goes to an SMTP server on this machine.
+    public static string SmtpHost { get; set; } = "localhost";
+    public static int SmtpPort { get; set; } = 25;
+    public static string SenderAddress { get; set; } = "noreply@localhost";
+
     public static async Task SendAsync(string address, string subject, string body, ILogger logger)
     {
         await SendAsync(InitMailMessage(address, subject, body), logger);
@@ -32,6 +37,7 @@ public class EmailService
             Subject = subject,
             Body = body,
             IsBodyHtml = true,
+            From = new MailAddress(SenderAddress),
             To = {new MailAddress(address)},
             ReplyToList = {new MailAddress(address)}
         };
@@ -56,7 +62,7 @@ public class EmailService
     {
         try
         {
-            var smtp = new SmtpClient();
+            var smtp = new SmtpClient(SmtpHost, SmtpPort);
             // Errors after the send starts reach only this handler, while exceptions thrown
             // synchronously by SmtpClient land in the catch below.
             smtp.SendCompleted += (s, e) =>
