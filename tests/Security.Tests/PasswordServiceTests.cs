@@ -26,7 +26,7 @@ public class PasswordServiceTests : ServiceTestBase
         Assert.True(await passwords.PasswordResetTokenValidate(user.Email!, token));
         Assert.False(await passwords.PasswordResetTokenValidate(user.Email!, "made-up"));
         Assert.True((await passwords.PasswordReset(user.Email!, token, "N3w-Passw0rd")).Succeeded);
-        Assert.True(await Get<UserManager<ApplicationUser>>().CheckPasswordAsync(user, "N3w-Passw0rd"));
+        Assert.True(await CheckPassword(user.Id, "N3w-Passw0rd"));
     }
 
     [Fact]
