@@ -69,9 +69,10 @@ public class PasswordService
         }
 
         // Writing the hash directly needs neither the old password nor a reset token, which is why
-        // the rules are checked first; UpdateAsync then saves the user.
+        // the rules are checked first; UpdateSecurityStampAsync then renews the stamp, so sessions
+        // and tokens issued under the old password stop working, and saves the user.
         user.PasswordHash = _userManager.PasswordHasher.HashPassword(user, newPassword);
-        return await _userManager.UpdateAsync(user);
+        return await _userManager.UpdateSecurityStampAsync(user);
     }
 
     public async Task<IdentityResult> PasswordChange(string userId, string oldPassword, string newPassword)

@@ -30,15 +30,18 @@ public class PasswordServiceTests : ServiceTestBase
     }
 
     [Fact]
-    public async Task PasswordSet_KeepsTheOldPasswordWhenTheNewOneBreaksARule()
+    public async Task PasswordSet_KeepsTheOldPasswordOnABrokenRuleAndVoidsOldTokens()
     {
         var user = await CreateUser("ann");
         var passwords = Get<PasswordService>();
+        var token = await passwords.PasswordResetTokenCreate(user.Email!);
 
         Assert.False((await passwords.PasswordSet(user.Id, "weak")).Succeeded);
         Assert.True(await CheckPassword(user.Id, "Passw0rd!"));
         Assert.True((await passwords.PasswordSet(user.Id, "N3w-Passw0rd")).Succeeded);
         Assert.True(await CheckPassword(user.Id, "N3w-Passw0rd"));
+        // A token issued under the old password no longer works.
+        Assert.False(await Fresh<PasswordService>().PasswordResetTokenValidate(user.Email!, token));
     }
 
     [Fact]
