@@ -1,5 +1,5 @@
 /*
- * Passes user reads, updates, deletions and lockout-flag changes to UserManager, and each id-based
+ * Passes user reads, updates, deletions and lockout changes to UserManager, and each id-based
  * call first loads the user by id.
  */
 using Microsoft.AspNetCore.Identity;
@@ -36,9 +36,10 @@ public class UserService
     public async Task<IdentityResult> UserBan(string userId)
     {
         var user = await _userManager.FindByIdAsync(userId);
-        // Only the LockoutEnabled flag is switched and no lockout end date is set here; UserUnban
-        // clears the same flag.
-        return await _userManager.SetLockoutEnabledAsync(user, true);
+        // The LockoutEnabled flag is switched on and the lockout end set to the latest date, so the
+        // user stays locked out; UserUnban clears the same flag, which lifts the lockout.
+        await _userManager.SetLockoutEnabledAsync(user, true);
+        return await _userManager.SetLockoutEndDateAsync(user, DateTimeOffset.MaxValue);
     }
 
     public async Task<IdentityResult> UserUnban(string userId)

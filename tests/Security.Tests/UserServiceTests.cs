@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Identity;
+using Sellerix.Authorization.Web.DAL.Models.Core;
 using Sellerix.Authorization.Web.Logic.Core.Services;
 
 namespace Security.Tests;
@@ -25,15 +27,16 @@ public class UserServiceTests : ServiceTestBase
     }
 
     [Fact]
-    public async Task UserUnbanAndUserBan_SwitchLockoutEnabled()
+    public async Task UserBan_LocksTheUserOutUntilUserUnban()
     {
         var user = await CreateUser("ann");
         var users = Get<UserService>();
 
-        await users.UserUnban(user.Id);
-        Assert.False((await Fresh<UserService>().GetUser(user.Id))!.LockoutEnabled);
         await users.UserBan(user.Id);
-        Assert.True((await Fresh<UserService>().GetUser(user.Id))!.LockoutEnabled);
+        Assert.True(await IsLockedOut(user.Id));
+        await users.UserUnban(user.Id);
+        Assert.False(await IsLockedOut(user.Id));
+        Assert.False((await Fresh<UserService>().GetUser(user.Id))!.LockoutEnabled);
     }
 
     [Fact]
@@ -43,5 +46,11 @@ public class UserServiceTests : ServiceTestBase
 
         Assert.True((await Get<UserService>().UserDelete(user.Id)).Succeeded);
         Assert.Null(await Fresh<UserService>().GetUser(user.Id));
+    }
+
+    private async Task<bool> IsLockedOut(string userId)
+    {
+        var userManager = Fresh<UserManager<ApplicationUser>>();
+        return await userManager.IsLockedOutAsync((await userManager.FindByIdAsync(userId))!);
     }
 }
