@@ -2,7 +2,7 @@
  * Builds an HTML message for one address and hands it to an SmtpClient that sends in the
  * background; every public entry point ends in SendSmtpAsync. Failures are only logged and never
  * reach the caller, and the client and message are disposed in the completion handler once sending
- * ends.
+ * ends, or in the catch when the send cannot start.
  */
 using System.Net.Mail;
 using Microsoft.Extensions.Logging;
@@ -60,9 +60,10 @@ public class EmailService
 
     private static void SendSmtpAsync(MailMessage mailMessage, ILogger logger)
     {
+        SmtpClient? smtp = null;
         try
         {
-            var smtp = new SmtpClient(SmtpHost, SmtpPort);
+            smtp = new SmtpClient(SmtpHost, SmtpPort);
             // Errors after the send starts reach only this handler, while exceptions thrown
             // synchronously by SmtpClient land in the catch below.
             smtp.SendCompleted += (s, e) =>
@@ -82,6 +83,8 @@ public class EmailService
         catch (Exception err)
         {
             logger.LogError(err.ToString());
+            smtp?.Dispose();
+            mailMessage.Dispose();
         }
     }
 }
