@@ -48,7 +48,7 @@ public class PasswordService
         return await _userManager.VerifyUserTokenAsync(
             user,
             _userManager.Options.Tokens.PasswordResetTokenProvider,
-            "ResetPassword",
+            UserManager<ApplicationUser>.ResetPasswordTokenPurpose,
             resetToken);
     }
 
