@@ -20,10 +20,9 @@ public class PasswordService
     public async Task<IdentityResult> PasswordValidate(string password)
     {
         var passwordErrors = new List<IdentityError>();
-        var passwordValidators = _userManager.PasswordValidators;
         // Every validator runs and their errors are pooled, so the caller sees all broken rules at
         // once; validators get no user, so the check rests on the password alone.
-        foreach (var passwordValidator in passwordValidators)
+        foreach (var passwordValidator in _userManager.PasswordValidators)
         {
             // ReSharper disable once PossibleNullReferenceException
             var result = await passwordValidator.ValidateAsync(_userManager, null, password);
